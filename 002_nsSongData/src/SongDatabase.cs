@@ -182,7 +182,7 @@ namespace nsSongData
         public void AddSong(SongData sd)
         {
             DataRow newRow = dsSongDB.Tables["Song"].Rows.Add
-                (new object[] { sd.Title, sd.Writer, sd.Composer, sd.Artist, sd.Kind, sd.Lyrics });
+                (new object[] { null, sd.Title, sd.Writer, sd.Composer, sd.Artist, sd.Kind, sd.Lyrics });
 
             int songID = (int)newRow["ID"];
 
@@ -190,7 +190,7 @@ namespace nsSongData
             {
                 dsSongDB.Tables["Accord"].Rows.Add
                     (new object[] { songID, chord.Note.ToString(), chord.Bass.ToString(),
-                        chord.Symbol.ToString(), chord.Position });
+                        chord.Symbol.ToString(), chord.Position, false });
             }
 
             foreach (MultiSymbol ms in sd.MultiSymbols)

@@ -115,6 +115,28 @@ namespace nsSongData.Tests
         }
 
         [Fact]
+        public void AddSongCopiesASongWithItsChordsAndMultiSymbols()
+        {
+            using (SongFixture other = new SongFixture())
+            {
+                other.Song.UpdateSongInfo("Hello", "Artist", "Writer", "Composer", "Kind");
+                other.Song.UpdateLyrics("Hello\nworld");
+                other.AddChord(other.Song, eNote.F, "m", 2);
+                other.Song.AddMultiSymbol(3, 0, 1);
+
+                f.DB.AddSong(other.Song);
+            }
+
+            Assert.Equal(2, f.DB.Length);
+            f.DB.OpenSongData(f.DB.GetAllSongTitles().Single(t => t.Value == "Hello").Key);
+            Assert.Equal("Writer", f.Song.Writer);
+            Assert.Equal("Fm", f.Song.Chords.Single().ToString());
+            Assert.Equal(2, f.Song.Chords.Single().Position);
+            MultiSymbol ms = f.Song.MultiSymbols.Single();
+            Assert.Equal(new[] { 3, 0, 1 }, new[] { ms.Value, ms.StartLine, ms.EndLine });
+        }
+
+        [Fact]
         public void RecentlyOpenedListDropsItsFirstUnanchoredSongAtSix()
         {
             int first = f.Song.ID;
