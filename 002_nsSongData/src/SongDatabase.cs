@@ -551,6 +551,11 @@ namespace nsSongData
 
         public void DeleteCurrentSong()
         {
+            RemoveSong(currentOpennedSong.Value.Key);
+            FireSelectSong(null, eSongEventKind.Delete);
+
+            string error;
+            CustomActionForSong(out error);
         }
 
         public bool DeleteSong(int ID)
@@ -558,6 +563,13 @@ namespace nsSongData
             if (currentOpennedSong.Value.Key == ID)
                 return false;
 
+            RemoveSong(ID);
+
+            return true;
+        }
+
+        private void RemoveSong(int ID)
+        {
             DataRow[] droAc = dsSongDB.Tables["Accord"].Select(String.Format("SongID = {0}", ID));
             DataRow[] droMS = dsSongDB.Tables["MultiSymbol"].Select(String.Format("SongID = {0}", ID));
             DataRow[] dr = dsSongDB.Tables["Song"].Select(String.Format("ID = {0}", ID));
@@ -579,8 +591,6 @@ namespace nsSongData
             }
 
             dsSongDB.Tables["Song"].Rows.Remove(dr[0]);
-
-            return true;
         }
 
         public void CreateSong()

@@ -137,6 +137,28 @@ namespace nsSongData.Tests
         }
 
         [Fact]
+        public void DeleteCurrentSongOpensTheNextRecentSongOrANewOne()
+        {
+            int first = f.Song.ID;
+            f.DB.CreateSong("Second", "", "", "", "");
+            int second = f.Song.ID;
+            f.Events.Clear();
+
+            f.DB.DeleteCurrentSong();
+            Assert.Equal(new[] { SongDatabase.eSongEventKind.Delete, SongDatabase.eSongEventKind.Open }, f.Events.ToArray());
+            Assert.Equal(1, f.DB.Length);
+            Assert.Equal("", f.DB.GetSongTitle(second));
+            Assert.Equal(first, f.Song.ID);
+            Assert.Equal(first, f.DB.GetLastOpenedSong().Value.Key);
+
+            f.DB.DeleteCurrentSong();
+            Assert.Equal(1, f.DB.Length);
+            Assert.NotEqual(first, f.Song.ID);
+            Assert.Equal("Untitled 1", f.Song.Title);
+            Assert.Equal(SongDatabase.eSongEventKind.Save, f.Events.Last());
+        }
+
+        [Fact]
         public void RecentlyOpenedListDropsItsFirstUnanchoredSongAtSix()
         {
             int first = f.Song.ID;
