@@ -25,8 +25,8 @@ namespace SongExample
             songDB.OnSongEvent += KeepSong;
 
             string error;
-            if (File.Exists(dbFile))
-                songDB.LoadSafe(out error);
+            if (File.Exists(dbFile) && !songDB.LoadSafe(out error))
+                throw new Exception(error);
             if (!songDB.CustomActionForSong(out error))
                 throw new Exception(error);
             return songDB;

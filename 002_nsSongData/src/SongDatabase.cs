@@ -331,9 +331,15 @@ namespace nsSongData
                     " please check if a newer version exist that fix this problem at www.songapp.example";
                 return false;
             }
-            catch
+            catch (FileNotFoundException)
             {
                 return SaveFile(out error);
+            }
+            catch (Exception e)
+            {
+                // A file that is there but does not load is left as it is.
+                error = e.Message;
+                return false;
             }
 
             return true;

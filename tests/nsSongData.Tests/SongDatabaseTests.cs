@@ -44,17 +44,16 @@ namespace nsSongData.Tests
         }
 
         [Fact]
-        public void LoadSafeOnAFileThatDoesNotDecryptSavesTheOpenDatabaseOverIt()
+        public void LoadSafeLeavesAFileThatDoesNotDecryptAsItIs()
         {
             File.WriteAllText(f.FilePath, "not a song database");
             f.Events.Clear();
 
             string error;
-            Assert.True(f.DB.LoadSafe(out error));
-            Assert.Equal(new[] { SongDatabase.eSongEventKind.Save }, f.Events.ToArray());
-
-            f.Open();
-            Assert.Equal("Untitled 1", f.Song.Title);
+            Assert.False(f.DB.LoadSafe(out error));
+            Assert.Equal("cryptographic error", error);
+            Assert.Empty(f.Events);
+            Assert.Equal("not a song database", File.ReadAllText(f.FilePath));
         }
 
         [Fact]
