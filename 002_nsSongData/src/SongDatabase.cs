@@ -209,6 +209,8 @@ namespace nsSongData
         public void Load(MemoryStream ms)
         {
             BinaryFormatter bf = new BinaryFormatter();
+            bf.Binder = new SongFileBinder(typeof(SongDatabase), typeof(DataSet), typeof(Version),
+                typeof(KeyValuePair<int, string>));
             Encaptulate((SongDatabase)bf.Deserialize(ms));
         }
 

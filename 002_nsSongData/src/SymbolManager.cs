@@ -46,6 +46,7 @@ namespace nsSongData
                     // deserialize data set
                     ms.Seek(0, SeekOrigin.Begin);
                     BinaryFormatter bf = new BinaryFormatter();
+                    bf.Binder = new SongFileBinder(typeof(DataSet), typeof(Version));
                     dsSymbol = (DataSet)bf.Deserialize(ms);
                 }
                 catch
