@@ -380,7 +380,8 @@ namespace nsSongData
 
         /// <summary>
         /// Replaces the lyrics and first shifts chords and symbols to follow one contiguous insert
-        /// or delete. It assumes the old and new texts differ only by one such span.
+        /// or delete. A replaced part of another length counts as an insert or delete of the
+        /// length difference where the texts first differ.
         /// </summary>
         public void UpdateLyrics(string text)
         {
@@ -401,7 +402,8 @@ namespace nsSongData
                 {
                     // Finds the first differing prefix. UpdateStart is that index, and UpdateEnd
                     // grows until cutting [UpdateStart, UpdateEnd) from the longer text gives the
-                    // shorter one. For example, "abc" to "abXYc" gives start 2 and end 4.
+                    // shorter one, or the span is as long as the length difference when a part
+                    // was replaced. For example, "abc" to "abXYc" gives start 2 and end 4.
                     for (int i = 1; i <= maxLength; i++)
                     {
                         // If the new text is a prefix of the old one, the removed span is the
@@ -420,13 +422,10 @@ namespace nsSongData
                             UpdateStart = UpdateEnd = i - 1;
                             if (this.Lyrics.Length < text.Length)
                             {
-                                // This loop only ends when the texts differ by one contiguous
-                                // span. For other edits the index runs past the end and Substring
-                                // throws.
                                 while (true)
                                 {
                                     string temp = text.Substring(0, UpdateStart) + text.Substring(UpdateEnd);
-                                    if (temp == this.Lyrics)
+                                    if (temp == this.Lyrics || temp.Length == this.Lyrics.Length)
                                         break;
 
                                     UpdateEnd++;
@@ -437,7 +436,7 @@ namespace nsSongData
                                 while (true)
                                 {
                                     string temp = this.Lyrics.Substring(0, UpdateStart) + this.Lyrics.Substring(UpdateEnd);
-                                    if (temp == text)
+                                    if (temp == text || temp.Length == text.Length)
                                         break;
                                     UpdateEnd++;
                                 }
@@ -485,13 +484,13 @@ namespace nsSongData
                         List<Chord> removeChords = new List<Chord>();
                         foreach (Chord ch in lAccords)
                         {
-                            // Chords inside the deleted span, end included, are removed. Chords
-                            // after it move left by the span length.
-                            if (ch.Position >= UpdateStart && ch.Position <= UpdateEnd)
+                            // Chords inside the deleted span are removed. Chords after it move
+                            // left by the span length.
+                            if (ch.Position >= UpdateStart && ch.Position < UpdateEnd)
                             {
                                 removeChords.Add(ch);
                             }
-                            else if (ch.Position > UpdateEnd)
+                            else if (ch.Position >= UpdateEnd)
                             {
                                 ch.Position -= UpdateEnd - UpdateStart;
                             }
@@ -514,7 +513,7 @@ namespace nsSongData
                                 {
                                     ms.RemoveFromDatabase();
                                 }
-                                else if (ms.StartLine < prevLine && ms.StartLine + ms.LinesCount > prevLine && (prevLine - ms.StartLine + removedLine <= ms.EndLine + 1))
+                                else if (ms.StartLine < prevLine && ms.StartLine + ms.LinesCount > prevLine && (prevLine - ms.StartLine + removedLine <= ms.LinesCount - 1))
                                 {
                                     ms.LinesCount -= removedLine;
                                 }

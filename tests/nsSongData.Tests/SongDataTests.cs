@@ -64,6 +64,25 @@ namespace nsSongData.Tests
             // same length: nothing moves
             f.Song.UpdateLyrics("AB\nEF\nGH\nIJ");
             Assert.Equal(new[] { 6 }, Positions(f.Song));
+
+            // a part replaced by text of another length: chords after it keep their characters
+            f.DB.CreateSong();
+            f.Song.UpdateLyrics("Hi there");
+            f.AddChord(f.Song, eNote.C, "maj", 3);
+            f.Song.UpdateLyrics("Hello, there");
+            Assert.Equal(new[] { 7 }, Positions(f.Song));
+            f.Song.UpdateLyrics("Hi there");
+            Assert.Equal(new[] { 3 }, Positions(f.Song));
+
+            // a chord right after a deleted span moves left with its character
+            f.Song.UpdateLyrics("Hithere");
+            Assert.Equal(new[] { 2 }, Positions(f.Song));
+
+            // lines deleted from inside a symbol on past its end: the symbol is cut at the edit
+            f.Song.UpdateLyrics("l0\nl1\nl2\nl3\nl4\nl5");
+            f.Song.AddMultiSymbol(1, 1, 3);
+            f.Song.UpdateLyrics("l0\nl1\nl5");
+            Assert.Equal("1-1", Ranges(f.Song));
         }
 
         [Fact]
