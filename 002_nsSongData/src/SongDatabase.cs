@@ -531,7 +531,8 @@ namespace nsSongData
             if (lastOpenedSongs.Count == 0)
                 throw new Exception("No songs in database");
 
-            int firstKey = lastOpenedSongs[0].Key;
+            // New songs are added at the end of the list: the last one is the latest.
+            int firstKey = lastOpenedSongs[lastOpenedSongs.Count - 1].Key;
 
             DataRow[] dr = dsSongDB.Tables["Song"].Select(String.Format("ID = {0}", firstKey));
 

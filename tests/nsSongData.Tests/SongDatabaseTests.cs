@@ -95,6 +95,8 @@ namespace nsSongData.Tests
             Assert.Equal("Second", f.DB.GetSongTitle(second));
             Assert.Equal("", f.DB.GetSongTitle(99));
             Assert.Equal(second, (int)f.DB.SelectSongTable("Kind = 'Pop'").Single()["ID"]);
+            f.DB.OpenLastSong();
+            Assert.Equal(second, f.Song.ID);
 
             f.DB.OpenSongData(first);
             Assert.Equal(SongDatabase.eSongEventKind.Open, f.Events.Last());
