@@ -575,7 +575,9 @@ namespace nsSongData
             set
             {
                 m_baseXPath = value;
-                CheckFixXPath(ref m_baseXPath);
+                // An empty base path stays empty, so paths start at the document root.
+                if (m_baseXPath.Length > 0)
+                    CheckFixXPath(ref m_baseXPath);
                 // A non-empty base path always ends with '/'. A single-character path is left
                 // unchanged.
                 if (m_baseXPath.Length > 1 && m_baseXPath[m_baseXPath.Length - 1] != '/')

@@ -53,6 +53,10 @@ namespace nsSongData.Tests
             Assert.Equal("Songs", again.GetString("Window/Title"));
             Assert.Equal(DayOfWeek.Friday, again.GetEnum(typeof(DayOfWeek), "Window/Day", "Monday"));
             Assert.Equal("", again.GetString("Window/Missing"));
+
+            again.BaseXPath = "";
+            Assert.Equal("", again.BaseXPath);
+            Assert.Equal("Songs", again.GetString("Settings/Window/Title"));
         }
 
         [Fact]
