@@ -63,7 +63,7 @@ namespace nsSongData
             }         
 
             // Lines are split on '\n' alone. With "\r\n" text, each line keeps its trailing '\r',
-            // and that '\r' counts in its length.
+            // and that '\r' counts in its length but is not written out.
             string[] lyricsLines = songData.Lyrics.Split('\n');
 
             for (int j = 0; j < lyricsLines.Length; j++)
@@ -104,7 +104,7 @@ namespace nsSongData
 
 
                 retData += Environment.NewLine;
-                retData += lyricsLines[j];
+                retData += lyricsLines[j].TrimEnd('\r');
                 retData += Environment.NewLine;
 
             }
@@ -253,8 +253,8 @@ namespace nsSongData
             }
 
                 retData += Environment.NewLine;
-                // The '\r' left by Split still goes into the output here.
-                retData += WebUtility.HtmlEncode(lyricsLines[j]);
+                // The '\r' left by Split is not written out.
+                retData += WebUtility.HtmlEncode(lyricsLines[j].TrimEnd('\r'));
                 retData += Environment.NewLine;
 
             }

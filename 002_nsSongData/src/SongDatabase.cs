@@ -298,6 +298,7 @@ namespace nsSongData
             }
             catch (Exception e)
             {
+                if (fs != null) fs.Close();
                 error = e.Message;
                 return false;
             }
@@ -856,7 +857,7 @@ namespace nsSongData
         {
             try
             {
-                File.Copy(FilePath, FilePath.Replace("Database", "DatabaseBackUp"));
+                File.Copy(FilePath, FilePath.Replace("Database", "DatabaseBackUp"), true);
             }
             catch { }
         }
