@@ -276,7 +276,7 @@ namespace nsSongData
         /// <returns></returns>
         public override string ToString()
         {
-            string sName = this.NoteName() + Symbol.ToString();
+            string sName = this.NoteName() + Symbol;
             sName = sName.Replace("maj", "");
             sName = sName.Replace("sl", "");
             return sName;

@@ -51,7 +51,7 @@ namespace nsSongData
     {
         internal SongChordsUserAction(DataTable dt)
         {
-            this.obj = (Object)dt;
+            this.obj = dt;
         }
     }
 

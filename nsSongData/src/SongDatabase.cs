@@ -190,7 +190,7 @@ namespace nsSongData
             {
                 dsSongDB.Tables["Accord"].Rows.Add
                     (new object[] { songID, chord.Note.ToString(), chord.Bass.ToString(),
-                        chord.Symbol.ToString(), chord.Position, false });
+                        chord.Symbol, chord.Position, false });
             }
 
             foreach (MultiSymbol ms in sd.MultiSymbols)

@@ -260,48 +260,48 @@ namespace nsSongData
         /// </summary>
         public void Load()
         {
-            lyricsFontFamily = (string)settings.GetString("SongViewParams\\Lyrics\\Font", "Courier New");
-            lyricsFontStyle = (string)settings.GetString("SongViewParams\\Lyrics\\Style", GetFontStyle(FontStyle.Regular));
-            lyricsSize = (float)settings.GetFloat("SongViewParams\\Lyrics\\Size", 16f);
-            int lyrR = (int)settings.GetInt32("SongViewParams\\Lyrics\\Color\\R", 0);
-            int lyrG = (int)settings.GetInt32("SongViewParams\\Lyrics\\Color\\G", 0);
-            int lyrB = (int)settings.GetInt32("SongViewParams\\Lyrics\\Color\\B", 0);
+            lyricsFontFamily = settings.GetString("SongViewParams\\Lyrics\\Font", "Courier New");
+            lyricsFontStyle = settings.GetString("SongViewParams\\Lyrics\\Style", GetFontStyle(FontStyle.Regular));
+            lyricsSize = settings.GetFloat("SongViewParams\\Lyrics\\Size", 16f);
+            int lyrR = settings.GetInt32("SongViewParams\\Lyrics\\Color\\R", 0);
+            int lyrG = settings.GetInt32("SongViewParams\\Lyrics\\Color\\G", 0);
+            int lyrB = settings.GetInt32("SongViewParams\\Lyrics\\Color\\B", 0);
             lyricsColor = Color.FromArgb(lyrR, lyrG, lyrB);
 
-            chordsFontFamily = (string)settings.GetString("SongViewParams\\Chords\\Font", "Courier New");
-            chordsFontStyle = (string)settings.GetString("SongViewParams\\Chords\\Style", GetFontStyle(FontStyle.Regular));
-            chordsSize = (float)settings.GetFloat("SongViewParams\\Chords\\Size", 12f);
-            int chrR = (int)settings.GetInt32("SongViewParams\\Chords\\Color\\R", 0x19);
-            int chrG = (int)settings.GetInt32("SongViewParams\\Chords\\Color\\G", 0x55);
-            int chrB = (int)settings.GetInt32("SongViewParams\\Chords\\Color\\B", 0x80);
+            chordsFontFamily = settings.GetString("SongViewParams\\Chords\\Font", "Courier New");
+            chordsFontStyle = settings.GetString("SongViewParams\\Chords\\Style", GetFontStyle(FontStyle.Regular));
+            chordsSize = settings.GetFloat("SongViewParams\\Chords\\Size", 12f);
+            int chrR = settings.GetInt32("SongViewParams\\Chords\\Color\\R", 0x19);
+            int chrG = settings.GetInt32("SongViewParams\\Chords\\Color\\G", 0x55);
+            int chrB = settings.GetInt32("SongViewParams\\Chords\\Color\\B", 0x80);
             chordsColor = Color.FromArgb(chrR, chrG, chrB);
 
-            titleFontFamily = (string)settings.GetString("SongViewParams\\Title\\Font", "Courier New");
-            titleFontStyle = (string)settings.GetString("SongViewParams\\Title\\Style", GetFontStyle(FontStyle.Regular));
-            titleSize = (float)settings.GetFloat("SongViewParams\\Title\\Size", 12f);
-            int iTitleR = (int)settings.GetInt32("SongViewParams\\Title\\Color\\R", 0x19);
-            int iTitleG = (int)settings.GetInt32("SongViewParams\\Title\\Color\\G", 0x55);
-            int iTitleB = (int)settings.GetInt32("SongViewParams\\Title\\Color\\B", 0x80);
+            titleFontFamily = settings.GetString("SongViewParams\\Title\\Font", "Courier New");
+            titleFontStyle = settings.GetString("SongViewParams\\Title\\Style", GetFontStyle(FontStyle.Regular));
+            titleSize = settings.GetFloat("SongViewParams\\Title\\Size", 12f);
+            int iTitleR = settings.GetInt32("SongViewParams\\Title\\Color\\R", 0x19);
+            int iTitleG = settings.GetInt32("SongViewParams\\Title\\Color\\G", 0x55);
+            int iTitleB = settings.GetInt32("SongViewParams\\Title\\Color\\B", 0x80);
             titleColor = Color.FromArgb(iTitleR, iTitleG, iTitleB);
 
-            kindFontFamily = (string)settings.GetString("SongViewParams\\Kind\\Font", "Courier New");
-            kindFontStyle = (string)settings.GetString("SongViewParams\\Kind\\Style", GetFontStyle(FontStyle.Regular));
-            kindSize = (float)settings.GetFloat("SongViewParams\\Kind\\Size", 12f);
-            int kindColorR = (int)settings.GetInt32("SongViewParams\\Kind\\Color\\R", 0x19);
-            int kindColorG = (int)settings.GetInt32("SongViewParams\\Kind\\Color\\G", 0x55);
-            int kindcolorB = (int)settings.GetInt32("SongViewParams\\Kind\\Color\\B", 0x80);
-            kindColor = Color.FromArgb(kindColorR, kindColorG, kindcolorB);
+            kindFontFamily = settings.GetString("SongViewParams\\Kind\\Font", "Courier New");
+            kindFontStyle = settings.GetString("SongViewParams\\Kind\\Style", GetFontStyle(FontStyle.Regular));
+            kindSize = settings.GetFloat("SongViewParams\\Kind\\Size", 12f);
+            int kindColorR = settings.GetInt32("SongViewParams\\Kind\\Color\\R", 0x19);
+            int kindColorG = settings.GetInt32("SongViewParams\\Kind\\Color\\G", 0x55);
+            int kindColorB = settings.GetInt32("SongViewParams\\Kind\\Color\\B", 0x80);
+            kindColor = Color.FromArgb(kindColorR, kindColorG, kindColorB);
 
-            lineSpacing = (int)settings.GetInt32("SongViewParams\\LineSpacing", -10);
-            chordSpacing = (int)settings.GetInt32("SongViewParams\\ChordSpacing", -16);
-            titleSpacing = (int)settings.GetInt32("SongViewParams\\TitleSpacing", 10);
-            infoSpacing = (int)settings.GetInt32("SongViewParams\\InfoSpacing", 10);
+            lineSpacing = settings.GetInt32("SongViewParams\\LineSpacing", -10);
+            chordSpacing = settings.GetInt32("SongViewParams\\ChordSpacing", -16);
+            titleSpacing = settings.GetInt32("SongViewParams\\TitleSpacing", 10);
+            infoSpacing = settings.GetInt32("SongViewParams\\InfoSpacing", 10);
 
-            bShowInfo[(int)eShowFilters.Title] = (bool)settings.GetBool("SongViewParams\\Filter\\Title", true);
-            bShowInfo[(int)eShowFilters.Artist] = (bool)settings.GetBool("SongViewParams\\Filter\\Artist", true);
-            bShowInfo[(int)eShowFilters.Writer] = (bool)settings.GetBool("SongViewParams\\Filter\\Author", true);
-            bShowInfo[(int)eShowFilters.Composer] = (bool)settings.GetBool("SongViewParams\\Filter\\Composer", true);
-            bShowInfo[(int)eShowFilters.Kind] = (bool)settings.GetBool("SongViewParams\\Filter\\Kind", true);
+            bShowInfo[(int)eShowFilters.Title] = settings.GetBool("SongViewParams\\Filter\\Title", true);
+            bShowInfo[(int)eShowFilters.Artist] = settings.GetBool("SongViewParams\\Filter\\Artist", true);
+            bShowInfo[(int)eShowFilters.Writer] = settings.GetBool("SongViewParams\\Filter\\Author", true);
+            bShowInfo[(int)eShowFilters.Composer] = settings.GetBool("SongViewParams\\Filter\\Composer", true);
+            bShowInfo[(int)eShowFilters.Kind] = settings.GetBool("SongViewParams\\Filter\\Kind", true);
 
 
             artistLang = settings.GetString("SongViewParams\\SongInfo\\Artist", "Artist");
@@ -309,12 +309,12 @@ namespace nsSongData
             composerLang = settings.GetString("SongViewParams\\SongInfo\\Composer", "Composer");
             kindLang = settings.GetString("SongViewParams\\SongInfo\\Kind", "Kind");
 
-            multiDisable = (bool)settings.GetBool("SongViewParams\\MultiSymbol\\Disable", false);
-            multiPosition = (int)settings.GetInt32("SongViewParams\\MultiSymbol\\Position", 0);
-            multiOffset = (int)settings.GetInt32("SongViewParams\\MultiSymbol\\Offset", 10);
-            multiHat = (bool)settings.GetBool("SongViewParams\\MultiSymbol\\Hat", true);
+            multiDisable = settings.GetBool("SongViewParams\\MultiSymbol\\Disable", false);
+            multiPosition = settings.GetInt32("SongViewParams\\MultiSymbol\\Position", 0);
+            multiOffset = settings.GetInt32("SongViewParams\\MultiSymbol\\Offset", 10);
+            multiHat = settings.GetBool("SongViewParams\\MultiSymbol\\Hat", true);
 
-            footerVisible = (bool)settings.GetBool("SongViewParams\\Footer\\Visible", true);
+            footerVisible = settings.GetBool("SongViewParams\\Footer\\Visible", true);
             footerText = settings.GetString("SongViewParams\\Footer\\Text", "Created by Solberio Software");
         }
 
