@@ -215,9 +215,9 @@ namespace nsSongData
         /// <returns></returns>
         public string NoteName()
         {
-            string sBass = Note.ToString();
-            sBass = sBass.Replace("d", "#");
-            return sBass;
+            string sNote = Note.ToString();
+            sNote = sNote.Replace("d", "#");
+            return sNote;
         }
 
         /// <summary>

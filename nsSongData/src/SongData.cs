@@ -35,7 +35,7 @@ namespace nsSongData
                 drSong["Title"] = value;
                 // Every setter raises a Change event, so UpdateSongInfo raises one event per field
                 // plus one final event.
-                SongDatabase().FireSelectSong(this, nsSongData.SongDatabase.eSongEventKind.Change);
+                SongDatabase().FireSongEvent(this, nsSongData.SongDatabase.eSongEventKind.Change);
             }
         }
         public string Writer
@@ -44,7 +44,7 @@ namespace nsSongData
             set
             {
                 drSong["Author"] = value;
-                SongDatabase().FireSelectSong(this, nsSongData.SongDatabase.eSongEventKind.Change);
+                SongDatabase().FireSongEvent(this, nsSongData.SongDatabase.eSongEventKind.Change);
             }
         }
         public string Composer
@@ -53,7 +53,7 @@ namespace nsSongData
             set
             {
                 drSong["Composer"] = value;
-                SongDatabase().FireSelectSong(this, nsSongData.SongDatabase.eSongEventKind.Change);
+                SongDatabase().FireSongEvent(this, nsSongData.SongDatabase.eSongEventKind.Change);
             }
         }
 
@@ -63,7 +63,7 @@ namespace nsSongData
             set
             {
                 drSong["Artist"] = value;
-                SongDatabase().FireSelectSong(this, nsSongData.SongDatabase.eSongEventKind.Change);
+                SongDatabase().FireSongEvent(this, nsSongData.SongDatabase.eSongEventKind.Change);
             }
 
         }
@@ -73,7 +73,7 @@ namespace nsSongData
             set
             {
                 drSong["Kind"] = value;
-                SongDatabase().FireSelectSong(this, nsSongData.SongDatabase.eSongEventKind.Change);
+                SongDatabase().FireSongEvent(this, nsSongData.SongDatabase.eSongEventKind.Change);
             }
         }
         public string Lyrics
@@ -87,7 +87,7 @@ namespace nsSongData
                 {
                     drSong["Lyrics"] = value;
                 }
-                SongDatabase().FireSelectSong(this, nsSongData.SongDatabase.eSongEventKind.Change);
+                SongDatabase().FireSongEvent(this, nsSongData.SongDatabase.eSongEventKind.Change);
             }
         }
 
@@ -154,7 +154,7 @@ namespace nsSongData
             Composer = composer;
             Kind = kind;
 
-            songDB.FireSelectSong(this, nsSongData.SongDatabase.eSongEventKind.Change);
+            songDB.FireSongEvent(this, nsSongData.SongDatabase.eSongEventKind.Change);
         }
 
         public void Transposition(int step)
@@ -323,8 +323,8 @@ namespace nsSongData
             if (this.Lyrics == "") return;
             string[] lyricline = this.Lyrics.Split('\n');
             int pos = 0;
-            string lProp = "";
-            int lPropPos = 0;
+            string chordLyric = "";
+            int chordOffset = 0;
             int Line = 1;
 
             foreach (string lyric in lyricline)
@@ -336,8 +336,8 @@ namespace nsSongData
                 // A position equal to the line end (where the '\n' sits) is counted in that line.
                 if (ch.Position >= pos && ch.Position <= nextPos)
                 {
-                    lProp = lyric;
-                    lPropPos = ch.Position - pos;
+                    chordLyric = lyric;
+                    chordOffset = ch.Position - pos;
                     break;
                 }
 
@@ -358,9 +358,9 @@ namespace nsSongData
 
                     // Only lines after the source line are matched, so the source chord is never
                     // added twice.
-                    if (i1 > Line && lyric.Replace("\r", "") == lProp.Replace("\r", ""))
+                    if (i1 > Line && lyric.Replace("\r", "") == chordLyric.Replace("\r", ""))
                     {
-                        ch.Position = pos1 + lPropPos;
+                        ch.Position = pos1 + chordOffset;
                         // The same Chord object is re-positioned and added each time, with
                         // addToSameLyrics false so there is no recursion.
                         this.AddChord(ch, false);

@@ -35,7 +35,7 @@ namespace nsSongData
             UndoRedo
         }
 
-        internal void FireSelectSong(SongData songData, eSongEventKind evKind)
+        internal void FireSongEvent(SongData songData, eSongEventKind evKind)
         {
             if (SongEventHandler != null)
             {
@@ -313,7 +313,7 @@ namespace nsSongData
 
             GC.Collect(0);
 
-            FireSelectSong(null, eSongEventKind.Save);
+            FireSongEvent(null, eSongEventKind.Save);
 
             return true;
         }
@@ -523,7 +523,7 @@ namespace nsSongData
             AddLastOpenedSong((int)(dr[0])["ID"]);
             settingsManager.Save();
 
-            FireSelectSong(new SongData(this, dr[0]), eSongEventKind.Open);
+            FireSongEvent(new SongData(this, dr[0]), eSongEventKind.Open);
         }
 
         public void OpenLastSong()
@@ -533,9 +533,9 @@ namespace nsSongData
                 throw new Exception("No songs in database");
 
             // New songs are added at the end of the list: the last one is the latest.
-            int firstKey = lastOpenedSongs[lastOpenedSongs.Count - 1].Key;
+            int lastKey = lastOpenedSongs[lastOpenedSongs.Count - 1].Key;
 
-            DataRow[] dr = dsSongDB.Tables["Song"].Select(String.Format("ID = {0}", firstKey));
+            DataRow[] dr = dsSongDB.Tables["Song"].Select(String.Format("ID = {0}", lastKey));
 
             if (dr.Length > 1)
                 throw new Exception("How about some Uniqueness?");
@@ -556,13 +556,13 @@ namespace nsSongData
             AddLastOpenedSong(sd.ID);
             settingsManager.Save();
 
-            FireSelectSong(sd, eSongEventKind.Open);
+            FireSongEvent(sd, eSongEventKind.Open);
         }
 
         public void DeleteCurrentSong()
         {
             RemoveSong(currentOpennedSong.Value.Key);
-            FireSelectSong(null, eSongEventKind.Delete);
+            FireSongEvent(null, eSongEventKind.Delete);
 
             string error;
             CustomActionForSong(out error);
@@ -630,7 +630,7 @@ namespace nsSongData
             SaveFile(out error);
 
             SongEventHandler = onSongEvent;
-            FireSelectSong(sd, eSongEventKind.Create);
+            FireSongEvent(sd, eSongEventKind.Create);
         }
 
         public string GetSongTitle(int ID)
@@ -749,7 +749,7 @@ namespace nsSongData
                 }
             }
 
-            FireSelectSong(null, eSongEventKind.Create);
+            FireSongEvent(null, eSongEventKind.Create);
         }
 
         private bool HasChanges()
@@ -833,14 +833,14 @@ namespace nsSongData
 
             sUndoRedo.Undo();
             FireCheckCanUndoRedo(this.CanUndo(), this.CanRedo());
-            FireSelectSong(null, eSongEventKind.UndoRedo);
+            FireSongEvent(null, eSongEventKind.UndoRedo);
         }
 
         public void Redo()
         {
             sUndoRedo.Redo();
             FireCheckCanUndoRedo(this.CanUndo(), this.CanRedo());
-            FireSelectSong(null, eSongEventKind.UndoRedo);
+            FireSongEvent(null, eSongEventKind.UndoRedo);
         }
 
         public bool CanUndo()
