@@ -243,8 +243,8 @@ namespace nsSongData
                 // Only the padding and the visible chord text take up columns. The span tags add
                 // no width inside pre.
                 retData += string.Empty.PadLeft(posDiff < 0 ? 0 : posDiff, ' ') +
-                    string.Format(@"<{0} class='note_solberio'>", @"span")
-                    + WebUtility.HtmlEncode(note) + string.Format(@"</{0}>",@"span");
+                    @"<span class='note_solberio'>"
+                    + WebUtility.HtmlEncode(note) + @"</span>";
 
                 // Uses the length before encoding. HtmlEncode can lengthen the markup, but what is
                 // shown keeps the original width.
