@@ -45,22 +45,22 @@ namespace SecureLib
         /// <summary>
         /// Decrypt Desktop
         /// </summary>
-        /// <param name="plainTextBytes">Data to be decrypted</param>
+        /// <param name="cipherTextBytes">Data to be decrypted</param>
         /// <returns>Decrypted Data</returns>
-        internal static byte[] Decrypt(byte[] plainTextBytes)
+        internal static byte[] Decrypt(byte[] cipherTextBytes)
         {
-            return Decrypt(plainTextBytes, Desktop_passPhrase, Desktop_saltValue, Desktop_hashAlgorithm, Desktop_passwordIterations,
+            return Decrypt(cipherTextBytes, Desktop_passPhrase, Desktop_saltValue, Desktop_hashAlgorithm, Desktop_passwordIterations,
                  Desktop_initVector, keySize);
         }
 
         /// <summary>
         /// Decrypt License
         /// </summary>
-        /// <param name="plainTextBytes">Data to be decrypted</param>
+        /// <param name="cipherTextBytes">Data to be decrypted</param>
         /// <returns>Decrypted Data</returns>
-        internal static byte[] Decrypt_License(byte[] plainTextBytes)
+        internal static byte[] Decrypt_License(byte[] cipherTextBytes)
         {
-            return Decrypt(plainTextBytes, License_passPhrase, License_saltValue, License_hashAlgorithm, License_passwordIterations,
+            return Decrypt(cipherTextBytes, License_passPhrase, License_saltValue, License_hashAlgorithm, License_passwordIterations,
                  License_initVector, keySize);
         }
 
